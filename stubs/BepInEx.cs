@@ -2,12 +2,12 @@
 // and a log written to standard output.
 using System;using System.Collections.Generic;using BepInEx.Configuration;using UnityEngine;
 namespace BepInEx{
-public sealed class BepInPlugin:Attribute{public string GUID{get;}public string Name{get;}public string Version{get;}public BepInPlugin(string GUID,string Name,string Version){this.GUID=GUID;this.Name=Name;this.Version=Version;}}
+public sealed class BepInPlugin:Attribute{public string Name{get;}public BepInPlugin(string GUID,string Name,string Version){this.Name=Name;}}
 public sealed class BepInDependency:Attribute{public BepInDependency(string DependencyGUID,string MinimumDependencyVersion){}}
 public abstract class BaseUnityPlugin:MonoBehaviour{public ConfigFile Config{get;}=new ConfigFile();public ManualLogSource Logger{get;}
 protected BaseUnityPlugin(){Logger=new ManualLogSource(((BepInPlugin)Attribute.GetCustomAttribute(GetType(),typeof(BepInPlugin))).Name);}}
-public sealed class ManualLogSource{public string SourceName{get;}public ManualLogSource(string sourceName){SourceName=sourceName;}
-public void LogInfo(object data){Log("Info   ",data);}public void LogWarning(object data){Log("Warning",data);}void Log(string level,object data){Console.WriteLine("["+level+":"+SourceName+"] "+data);}}
+public sealed class ManualLogSource{readonly string sourceName;public ManualLogSource(string sourceName){this.sourceName=sourceName;}
+public void LogInfo(object data){Log("Info   ",data);}public void LogWarning(object data){Log("Warning",data);}void Log(string level,object data){Console.WriteLine("["+level+":"+sourceName+"] "+data);}}
 }
 namespace BepInEx.Configuration{
 /// <summary>
@@ -15,12 +15,12 @@ namespace BepInEx.Configuration{
 /// </summary>
 public sealed class ConfigFile{internal readonly Dictionary<string,ConfigEntryBase> Entries=new Dictionary<string,ConfigEntryBase>();public event EventHandler<SettingChangedEventArgs> SettingChanged;
 public ConfigEntry<T> Bind<T>(string section,string key,T defaultValue,ConfigDescription configDescription=null){string id=section+"/"+key;if(!Entries.TryGetValue(id,out var entry))Entries[id]=entry=new ConfigEntry<T>(this,defaultValue,configDescription);return (ConfigEntry<T>)entry;}
-internal void OnSettingChanged(ConfigEntryBase entry){SettingChanged?.Invoke(this,new SettingChangedEventArgs(entry));}}
+internal void OnSettingChanged(){SettingChanged?.Invoke(this,new SettingChangedEventArgs());}}
 public abstract class ConfigEntryBase{public ConfigFile ConfigFile{get;}public ConfigDescription Description{get;}protected ConfigEntryBase(ConfigFile file,ConfigDescription description){ConfigFile=file;Description=description;}public abstract object BoxedValue{get;set;}}
 public sealed class ConfigEntry<T>:ConfigEntryBase{T value;internal ConfigEntry(ConfigFile file,T value,ConfigDescription description):base(file,description){this.value=value;}
-public T Value{get{return value;}set{if(Equals(this.value,value))return;this.value=value;ConfigFile.OnSettingChanged(this);}}
+public T Value{get{return value;}set{if(Equals(this.value,value))return;this.value=value;ConfigFile.OnSettingChanged();}}
 public override object BoxedValue{get{return value;}set{Value=(T)Convert.ChangeType(value,typeof(T));}}}
-public sealed class ConfigDescription{public string Description{get;}public AcceptableValueBase AcceptableValues{get;}public object[] Tags{get;}public ConfigDescription(string description,AcceptableValueBase acceptableValues=null,params object[] tags){Description=description;AcceptableValues=acceptableValues;Tags=tags;}}
+public sealed class ConfigDescription{public object[] Tags{get;}public ConfigDescription(string description,AcceptableValueBase acceptableValues=null,params object[] tags){Tags=tags;}}
 public abstract class AcceptableValueBase{}
-public sealed class SettingChangedEventArgs:EventArgs{public ConfigEntryBase ChangedSetting{get;}public SettingChangedEventArgs(ConfigEntryBase changedSetting){ChangedSetting=changedSetting;}}
+public sealed class SettingChangedEventArgs:EventArgs{}
 }
